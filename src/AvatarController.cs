@@ -483,6 +483,7 @@ public class AvatarController : MonoBehaviour {
 								} else {
 									ctrlData.baseValue = faceController.samplePointInfo[43].currOffset;
 								}
+								avatarPart[i].boneCtrl[j] = ctrlData;
 							}
 						}	
 					}
@@ -686,7 +687,7 @@ public class AvatarController : MonoBehaviour {
 		if (!isXie)
 		{
 			currentModel.Add(10, "default_xie");
-			GameObject obj = GameObject.Instantiate(defaultInfo.toufa) as GameObject;
+			GameObject obj = GameObject.Instantiate(defaultInfo.xie) as GameObject;
 			obj.transform.parent = transform;
 			obj.transform.rotation = transform.rotation;
 			obj.transform.localScale = Vector3.one;

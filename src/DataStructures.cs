@@ -102,7 +102,7 @@ public struct ColorData {
 }
 
 public enum ControlType{
-	animation=0,
+	anim=0,
 	bone,
 	color
 }
