@@ -38,6 +38,9 @@ public class ProjectManager : MonoBehaviour {
 	}
 
 	void Start () {
+		// The garments worn are all held here: one page, and nothing to ask of the server.
+		currentModelData.SetLoadState(true);
+		currentModelData.SetLoadedPageNum(1);
 		interfaceManager.RequestAPI_Config();
 		// The default background stands until the user's own arrives with LoadUserInfo.
 		backgroundGroupManager.LoadBackgroundInfo();

@@ -13,12 +13,12 @@ public sealed class Play : IDisposable
 	public readonly Game game;
 	public readonly List<string> lines = new List<string>();
 
-	/// <summary>The player on the sample data, or on a copy whose user has the given points.</summary>
-	public Play(int points = 0, bool signedIn = false)
+	/// <summary>The player on the sample data, or on a copy whose user has the points and applied background given.</summary>
+	public Play(int points = 0, bool signedIn = false, int background = 0)
 	{
 		PlayerLoop.output = line => { lock (lines) lines.Add(line); };
 		string data = null;
-		if (points > 0) {
+		if (points > 0 || background > 0) {
 			data = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N"));
 			string sample = Path.Combine(Game.RepoRoot(), "stubs", "Server", "data");
 			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories)) {
@@ -27,7 +27,8 @@ public sealed class Play : IDisposable
 				File.Copy(file, copy);
 			}
 			string users = Path.Combine(data, "users.json");
-			File.WriteAllText(users, File.ReadAllText(users).Replace("\"points\": 0", "\"points\": " + points));
+			File.WriteAllText(users, File.ReadAllText(users).Replace("\"points\": 0", "\"points\": " + points)
+				.Replace("\"active_bg\": 0", "\"active_bg\": " + background));
 		}
 		game = new Game(data);
 		Until(() => Text("UI Root/Charge/Pack1/Points") != string.Empty);
@@ -68,7 +69,7 @@ public sealed class Play : IDisposable
 
 	public static string Text(string path) => Get<UILabel>(path).text;
 
-	public static bool Shown(string path) => Game.Find(path).activeInHierarchy;
+	public static bool Shown(string path) => Game.Find(path) != null && Game.Find(path).activeInHierarchy;
 
 	public bool Said(string line)
 	{

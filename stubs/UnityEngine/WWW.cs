@@ -108,18 +108,24 @@ namespace UnityEngine
     {
         public Object mainAsset { get; private set; }
 
-        /// <summary>Makes the main asset: a prefab named <paramref name="name"/> with one component of each type.</summary>
-        internal static AssetBundle Create(string name, IEnumerable<string> typeNames)
+        /// <summary>
+        /// Makes the main asset: a prefab named <paramref name="name"/> with one component of each line's type.
+        /// A renderer's line may name its materials' shaders after a colon: "SkinnedMeshRenderer: A; B".
+        /// </summary>
+        internal static AssetBundle Create(string name, IEnumerable<string> lines)
         {
             GameObject go = new GameObject(name);
             go.prefab = true;
-            foreach (string typeName in typeNames)
+            foreach (string line in lines)
             {
+                string typeName = line.Split(':')[0].Trim();
                 Type type = AppDomain.CurrentDomain.GetAssemblies()
                     .SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
                     .FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
                 if (type == null) Debug.LogError("AssetBundle " + name + ": no component type " + typeName);
-                else go.AddComponentRaw(type);
+                else if (go.AddComponentRaw(type) is Renderer r && line.Contains(':'))
+                    r.sharedMaterials = line.Substring(line.IndexOf(':') + 1).Split(';')
+                        .Select(shader => new Material(Shader.Find(shader.Trim())) { name = name }).ToArray();
             }
             return new AssetBundle { name = name, mainAsset = go };
         }
