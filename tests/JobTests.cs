@@ -29,7 +29,7 @@ public class JobTests
 	{
 		using Play play = new Play(points: 300, background: 4);
 		play.Run("send Manager SetSession s1001;1001");
-		play.Until(() => Play.Text("UI Root/Main/Points") == "300" && Background("bg4"));
+		play.Until(() => Play.Text("UI Root/Main/Points") == "300" && Play.Background("bg4"));
 		Assert.Equal("300", Play.Text("UI Root/Charge/Points"));
 		play.Run("send Manager SetSession nobody;5", "wait 0.3");
 		Assert.Equal("300", Play.Text("UI Root/Main/Points"));
@@ -45,14 +45,14 @@ public class JobTests
 		play.Run("click \"UI Root/Wardrobe/CategoryNext\"");
 		Assert.Equal(0f, Play.Get<UISprite>("UI Root/Wardrobe/CategoryNext").alpha);
 		OpenCategory(play, "shangyi", 10);
-		play.Until(() => Items(Clothes).All(t => t.GetComponent<UIButtonClothing>().textureObject.mainTexture != null));
+		play.Until(() => Play.Items(Clothes).All(t => t.GetComponent<UIButtonClothing>().textureObject.mainTexture != null));
 		Assert.Equal(1f, Play.Get<UISprite>("UI Root/Wardrobe/ClothNext").alpha);
 		play.Run("drag \"UI Root/Wardrobe/Clothes\" 1");
-		play.Until(() => Items(Clothes).Length == 15);
+		play.Until(() => Play.Items(Clothes).Length == 15);
 		Assert.True(Play.Get<ModelManager>("Manager/Models/shangyi").GetLoadState());
 		play.Run("click \"UI Root/Wardrobe/Back\"", "click \"UI Root/Wardrobe/Categories/Grid/toufa\"");
-		play.Until(() => Items(Clothes).Length == 6);
-		Assert.Equal(2, Items(Clothes).Count(t => t.name == "NoneItem(Clone)"));
+		play.Until(() => Play.Items(Clothes).Length == 6);
+		Assert.Equal(2, Play.Items(Clothes).Count(t => t.name == "NoneItem(Clone)"));
 		play.Run("click \"UI Root/Wardrobe/ClothesButton\"", "wait 0.6");
 		Assert.False(Play.Shown("UI Root/Wardrobe/Categories"));
 	}
@@ -63,12 +63,12 @@ public class JobTests
 		using Play play = new Play(signedIn: true);
 		OpenCategory(play, "shangyi", 10);
 		play.Run("click \"" + Clothes + "/#0\"");
-		play.Until(() => Worn("top01") && !Worn("default_shangyi"));
+		play.Until(() => Play.Worn("top01") && !Play.Worn("default_shangyi"));
 		Assert.True(Play.Get<Animation>("Avatar/Body").IsPlaying("take"));
 		Assert.Equal(1, Play.Find("Avatar").GetComponentsInChildren<ObjectValue>().First(v => v.stringValue == "top01").intValue);
 		play.Until(() => PlayerPrefs.GetInt("1001_mission_5") == 1);
 		play.Run("click \"" + Clothes + "/#0\"");
-		play.Until(() => !Worn("top01") && Worn("default_shangyi"));
+		play.Until(() => !Play.Worn("top01") && Play.Worn("default_shangyi"));
 		Assert.Empty(Play.Get<ModelManager>("Manager/Worn").dataList);
 	}
 
@@ -77,8 +77,8 @@ public class JobTests
 	{
 		using Play play = new Play();
 		play.Run("send Manager RequestModelInfo 301");
-		play.Until(() => Worn("dress01") && !Worn("default_shangyi") && !Worn("default_xiayi"));
-		Assert.True(Worn("default_xie") && Worn("default_toufa"));
+		play.Until(() => Play.Worn("dress01") && !Play.Worn("default_shangyi") && !Play.Worn("default_xiayi"));
+		Assert.True(Play.Worn("default_xie") && Play.Worn("default_toufa"));
 	}
 
 	[Fact]
@@ -88,7 +88,7 @@ public class JobTests
 		play.Run("click \"UI Root/Main/Body\"", "wait 0.4");
 		OpenCategory(play, "toufa", 6);
 		play.Run("click \"" + Clothes + "/#0\"");
-		play.Until(() => Worn("hair01") && !Worn("default_toufa") && Play.Shown("UI Root/Hair") && !Play.Shown("UI Root/Body"));
+		play.Until(() => Play.Worn("hair01") && !Play.Worn("default_toufa") && Play.Shown("UI Root/Hair") && !Play.Shown("UI Root/Body"));
 		play.Run("slide \"UI Root/Hair/Color\" 0.6");
 		Assert.Equal("金色", Play.Text("UI Root/Hair/ColorName"));
 		Material[] materials = Play.Find("Avatar/hair01(Clone)").GetComponent<SkinnedMeshRenderer>().materials;
@@ -101,11 +101,11 @@ public class JobTests
 	{
 		using Play play = new Play(signedIn: true);
 		play.Run("send Manager RequestModelInfo 103");
-		play.Until(() => Worn("top03"));
+		play.Until(() => Play.Worn("top03"));
 		play.Run("send Manager RequestModelInfo 201");
-		play.Until(() => Worn("bottom01"));
+		play.Until(() => Play.Worn("bottom01"));
 		play.Run("click \"UI Root/Main/Worn\"");
-		play.Until(() => Items("UI Root/Worn/List/Grid").Length == 2 && Play.Shown("UI Root/tishi_hz"));
+		play.Until(() => Play.Items("UI Root/Worn/List/Grid").Length == 2 && Play.Shown("UI Root/tishi_hz"));
 		Assert.Equal("¥79.00", Play.Text("UI Root/Worn/List/Grid/#1/Price"));
 		play.Run("click \"UI Root/Worn/List/Grid/#0/Buy\"", "click \"UI Root/Worn/List/Grid/#1/Buy\"");
 		Assert.True(play.Said("android: ControlToMain displayError 暂无此商品"));
@@ -115,25 +115,25 @@ public class JobTests
 		play.Run("click \"UI Root/Worn/TakeoffCtrls/SelectAll\"");
 		Assert.True(Play.Get<UIToggle>("UI Root/Worn/List/Grid/#1/DelBox").value);
 		play.Run("click \"UI Root/Worn/TakeoffCtrls/Takeoff\"", "wait 0.4");
-		Assert.False(Worn("top03") || Worn("bottom01"));
-		Assert.True(Worn("default_shangyi") && Worn("default_xiayi") && !Play.Shown("UI Root/Worn"));
+		Assert.False(Play.Worn("top03") || Play.Worn("bottom01"));
+		Assert.True(Play.Worn("default_shangyi") && Play.Worn("default_xiayi") && !Play.Shown("UI Root/Worn"));
 	}
 
 	[Fact]
 	public void BackgroundShop_PricesPagesAndPreviewsThenRestoresApplied()
 	{
 		using Play play = new Play(signedIn: true, background: 4);
-		play.Until(() => Background("bg4"));
+		play.Until(() => Play.Background("bg4"));
 		play.Run("click \"UI Root/Main/Background\"");
-		play.Until(() => Items("UI Root/BgWindow/Shop/Grid").Length == 10);
+		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
 		Assert.Equal("免费", Play.Text("UI Root/BgWindow/Shop/Grid/#0/Price"));
 		Assert.Equal("200金币", Play.Text("UI Root/BgWindow/Shop/Grid/#2/Price"));
 		play.Run("drag \"UI Root/BgWindow/Shop\" 1");
-		play.Until(() => Items("UI Root/BgWindow/Shop/Grid").Length == 14);
+		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 14);
 		play.Run("click \"UI Root/BgWindow/Shop/Grid/#2/Preview\"");
-		play.Until(() => Background("bg3") && !Background("bg4"));
+		play.Until(() => Play.Background("bg3") && !Play.Background("bg4"));
 		play.Run("wait 0.3", "click \"UI Root/Preview/Close\"");
-		play.Until(() => Background("bg4") && !Background("bg3"));
+		play.Until(() => Play.Background("bg4") && !Play.Background("bg3"));
 	}
 
 	[Fact]
@@ -164,11 +164,11 @@ public class JobTests
 		using Play play = new Play(signedIn: true);
 		play.Run("click \"UI Root/Main/Background\"", "click \"UI Root/BgWindow/Tab2\"");
 		string mine = "UI Root/BgWindow/Mine/Grid/";
-		play.Until(() => Items("UI Root/BgWindow/Mine/Grid").Length == 6);
+		play.Until(() => Play.Items("UI Root/BgWindow/Mine/Grid").Length == 6);
 		Assert.Equal(new[] { "永久", "2020.01.01", "2033.05.18" }, new[] { Play.Text(mine + "#0/Expire"), Play.Text(mine + "#1/Expire"), Play.Text(mine + "#2/Expire") });
 		Assert.False(Play.Get<UIButton>(mine + "#1/Apply").isEnabled);
 		play.Run("wait 0.3", "click \"" + mine + "#0/Apply\"");
-		play.Until(() => Background("bg4") && !Play.Shown("UI Root/BgWindow"));
+		play.Until(() => Play.Background("bg4") && !Play.Shown("UI Root/BgWindow"));
 		play.Run("click \"UI Root/Main/Background\"", "click \"UI Root/BgWindow/Tab2\"");
 		play.Until(() => Play.Shown(mine + "#0/Used"));
 		Assert.False(Play.Get<UIButton>(mine + "#0/Apply").isEnabled);
@@ -242,14 +242,14 @@ public class JobTests
 		string photo = Path.Combine(Application.persistentDataPath, "face_photo.png");
 		File.WriteAllBytes(photo, File.ReadAllBytes(Path.Combine(Game.RepoRoot(), "stubs/Server/data/markup/chuncai_1.png")));
 		play.Run("send Manager SetFaceInfo face_photo.png;;;" + AppScene.FaceJson(AppScene.PhotoPoints()));
-		play.Until(() => FaceTexture() != null && Play.Shown("UI Root/Markup"));
+		play.Until(() => Play.FaceTexture() != null && Play.Shown("UI Root/Markup"));
 		FaceController face = Play.Get<FaceController>("Avatar");
 		Assert.Equal(0.2f, Play.Get<AvatarController>("Avatar").avatarPart[0].currentSliderValue);
 		Assert.Equal(face.samplePointInfo[35].currOffset, Play.Find("Avatar/Body/Bip/Head/Nose/N0").transform.localPosition);
 		Assert.Equal(face.samplePointInfo[43].currOffset, Play.Find("Avatar/Body/Bip/Head/Nose/N1").transform.localPosition);
 		Assert.Equal(face.samplePointInfo[10].currOffset, Play.Find("Avatar/Body/Bip/Head/Face/P10").transform.localPosition);
 		Assert.NotEqual(face.samplePointInfo[10].defaultOffset, face.samplePointInfo[10].currOffset);
-		Assert.Equal(32, FaceTexture().width);
+		Assert.Equal(32, Play.FaceTexture().width);
 		Assert.Equal(AvatarState.Markup, Play.Get<AvatarController>("Avatar").GetAvatarState());
 		Assert.True(Play.Get<TweenTransform>("Main Camera").tweenFactor == 1f);
 	}
@@ -259,16 +259,16 @@ public class JobTests
 	{
 		using Play play = new Play();
 		play.Run("click \"UI Root/Main/Test\"");
-		play.Until(() => FaceTexture() != null && Play.Shown("UI Root/Markup"));
-		Color32 skin = FaceTexture().GetPixels32()[20 * 128 + 60];
+		play.Until(() => Play.FaceTexture() != null && Play.Shown("UI Root/Markup"));
+		Color32 skin = Play.FaceTexture().GetPixels32()[20 * 128 + 60];
 		play.Run("click \"UI Root/Markup/Categories/chuncai\"", "click \"UI Root/Markup/Panels/chuncai/Item2\"");
 		Assert.True(Play.Shown("UI Root/Markup/Panels/chuncai/Item2/Chosen") && !Play.Shown("UI Root/Markup/Panels/fendi"));
 		Assert.Equal(new Color(1.0f, 0.588f, 0.588f), Play.Get<UIButton>("UI Root/Markup/Categories/chuncai").defaultColor);
-		play.Until(() => !FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin));
+		play.Until(() => !Play.FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin));
 		play.Run("click \"UI Root/Markup/Categories/meitong\"", "click \"UI Root/Markup/Panels/meitong/Item1\"");
 		play.Until(() => Game.Mean(EyeTexture()).r < 250);
 		play.Run("wait 0.3", "click \"UI Root/Markup/Back\"");
-		play.Until(() => FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin) && !Play.Shown("UI Root/Markup"));
+		play.Until(() => Play.FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin) && !Play.Shown("UI Root/Markup"));
 		Assert.Equal(AvatarState.Normal, Play.Get<AvatarController>("Avatar").GetAvatarState());
 		play.Until(() => Play.Get<TweenTransform>("Main Camera").tweenFactor == 0f);
 	}
@@ -357,34 +357,14 @@ public class JobTests
 	static void OpenCategory(Play play, string category, int items)
 	{
 		play.Run("click \"UI Root/Wardrobe/ClothesButton\"", "wait 0.6", "click \"UI Root/Wardrobe/Categories/Grid/" + category + "\"");
-		play.Until(() => Items(Clothes).Length == items);
+		play.Until(() => Play.Items(Clothes).Length == items);
 	}
 
 	static void OpenBackgroundOffer(Play play, int item)
 	{
 		play.Run("click \"UI Root/Main/Background\"");
-		play.Until(() => Items("UI Root/BgWindow/Shop/Grid").Length == 10);
+		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
 		play.Run("click \"UI Root/BgWindow/Shop/Grid/#" + item + "/Buy\"");
-	}
-
-	static Transform[] Items(string grid)
-	{
-		return Play.Find(grid).transform.Cast<Transform>().ToArray();
-	}
-
-	static bool Worn(string asset)
-	{
-		return Play.Find("Avatar").GetComponentsInChildren<ObjectValue>().Any(v => v.stringValue == asset);
-	}
-
-	static bool Background(string asset)
-	{
-		return Play.Find("Background").GetComponentsInChildren<ObjectValue>().Any(v => v.stringValue == asset);
-	}
-
-	static Texture2D FaceTexture()
-	{
-		return Play.Find("Avatar/Body/Face").GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture as Texture2D;
 	}
 
 	static Texture2D EyeTexture()

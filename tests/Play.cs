@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -74,5 +75,25 @@ public sealed class Play : IDisposable
 	public bool Said(string line)
 	{
 		lock (lines) return lines.Contains(line);
+	}
+
+	public static Transform[] Items(string grid)
+	{
+		return Find(grid).transform.Cast<Transform>().ToArray();
+	}
+
+	public static bool Worn(string asset)
+	{
+		return Find("Avatar").GetComponentsInChildren<ObjectValue>().Any(v => v.stringValue == asset);
+	}
+
+	public static bool Background(string asset)
+	{
+		return Find("Background").GetComponentsInChildren<ObjectValue>().Any(v => v.stringValue == asset);
+	}
+
+	public static Texture2D FaceTexture()
+	{
+		return Find("Avatar/Body/Face").GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture as Texture2D;
 	}
 }
