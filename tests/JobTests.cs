@@ -336,8 +336,8 @@ public class JobTests
 		play.Until(() => !Play.Shown("UI Root/Message") && Play.Shown("UI Root/Main"));
 		Play.Get<UIController>("UI Root").DisplayWaitingObject();
 		var names = new System.Collections.Generic.HashSet<string>();
-		play.Until(() => names.Add(Play.Get<UISprite>("UI Root/Waiting/Spinner").spriteName) && names.Count == 8);
-		Assert.Contains("netload_6", names);
+		play.Until(() => names.Add(Play.Get<UISprite>("UI Root/Waiting/Spinner").spriteName) && names.IsSupersetOf(
+			Enumerable.Range(0, 7).Select(i => "netload_" + i)));
 	}
 
 	[Fact]

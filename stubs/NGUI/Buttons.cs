@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Pressed, Disabled }
 
 	/// <summary>The colour of the Normal state.</summary>
 	public Color defaultColor = Color.white;

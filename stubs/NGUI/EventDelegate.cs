@@ -19,7 +19,6 @@ public class EventDelegate
 		public string field;
 		object mValue;
 
-		public Parameter() { }
 		public Parameter(UnityEngine.Object obj, string field = null) { this.obj = obj; this.field = field; }
 		public Parameter(object value) { mValue = value; }
 
@@ -52,8 +51,6 @@ public class EventDelegate
 	public Parameter[] parameters;
 
 	[NonSerialized] Callback mCallback;
-
-	public EventDelegate() { }
 
 	public EventDelegate(Callback call)
 	{

@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): AndroidJavaObject and AndroidJavaClass, standing in
 // for the Android app: a call on the activity prints one line "android: METHOD ARG ARG".
-using System;
-
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly string className;
 
@@ -15,8 +13,6 @@ namespace UnityEngine
             if (className == "activity")
                 PlayerLoop.output(("android: " + methodName + " " + string.Join(" ", args ?? new object[0])).TrimEnd());
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -15,14 +15,7 @@ namespace UnityEngine
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(System.Type type) { return owner.GetComponent(type); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
         /// <summary>Copies the engine's own state from the original (used by Instantiate).</summary>
         internal virtual void CopyFrom(Component original, Dictionary<object, object> map) { }
@@ -61,11 +54,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in PlayerLoop.coroutines) if (ReferenceEquals(co.owner, this)) co.done = true;
-        }
-
         public void Invoke(string methodName, float time)
         {
             if (PlayerLoop.FindMethod(GetType(), methodName, 0) == null)
@@ -73,8 +61,6 @@ namespace UnityEngine
             else
                 PlayerLoop.invokes.Add(new PlayerLoop.Timer { owner = this, method = methodName, due = Time.time + time });
         }
-
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(t => ReferenceEquals(t.owner, this)); }
     }
 
     public class YieldInstruction { }

@@ -13,8 +13,6 @@ namespace UnityEngine
         bool _activeSelf = true;
         readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -83,12 +81,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
         public Component GetComponent(string type)
         {
             foreach (Component c in components) if (c.GetType().Name == type) return c;
@@ -129,18 +121,6 @@ namespace UnityEngine
             foreach (Component c in go.components) if (c is T t) list.Add(t);
             foreach (Transform child in go._transform.children)
                 if (child.gameObject._activeSelf) Collect(child.gameObject, list);
-        }
-
-        /// <summary>This object, then its ancestors; only active ones.</summary>
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default(T);
         }
 
         public void SendMessage(string methodName) { Send(methodName, null, false); }

@@ -45,12 +45,6 @@ namespace UnityEngine
             set { mats = (Material[])value.Clone(); instanced = false; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return mats.Length > 0 ? mats[0] : null; }
-            set { sharedMaterials = new[] { value }; }
-        }
-
         /// <summary>This renderer's own materials: copies of the shared ones, made on the first read.</summary>
         public Material[] materials
         {
@@ -65,12 +59,6 @@ namespace UnityEngine
                 return (Material[])mats.Clone();
             }
             set { mats = (Material[])value.Clone(); instanced = true; }
-        }
-
-        public Material material
-        {
-            get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { materials = new[] { value }; }
         }
 
         internal override void CopyFrom(Component original, Dictionary<object, object> map)

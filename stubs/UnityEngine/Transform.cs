@@ -93,7 +93,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
         {
