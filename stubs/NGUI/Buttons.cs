@@ -53,8 +53,6 @@ public class UIButton : UIButtonColor
 
 public class UIToggle : MonoBehaviour
 {
-	/// <summary>The toggle whose onChange is running.</summary>
-	public static UIToggle current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	bool mIsActive;
 
@@ -66,10 +64,7 @@ public class UIToggle : MonoBehaviour
 		{
 			if (mIsActive == value) return;
 			mIsActive = value;
-			UIToggle previous = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = previous; }
+			EventDelegate.Execute(onChange);
 		}
 	}
 

@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-	/// <summary>The bar whose onChange is running.</summary>
-	public static UIProgressBar current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	float mValue = 1f;
 
@@ -29,11 +27,7 @@ public class UIProgressBar : MonoBehaviour
 	/// <summary>Runs onChange as NGUI notifies: only while enabled and with its object active.</summary>
 	public void ForceUpdate()
 	{
-		if (!NGUITools.GetActive(this)) return;
-		UIProgressBar previous = current;
-		current = this;
-		try { EventDelegate.Execute(onChange); }
-		finally { current = previous; }
+		if (NGUITools.GetActive(this)) EventDelegate.Execute(onChange);
 	}
 }
 

@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class UITweener : MonoBehaviour
 {
-	/// <summary>The tween whose onFinished is running.</summary>
-	public static UITweener current;
 	public float duration = 1f;
 	/// <summary>Seconds from a play to the start of the movement.</summary>
 	public float delay = 0f;
@@ -52,10 +50,7 @@ public class UITweener : MonoBehaviour
 		mFactor = mForward ? 1f : 0f;
 		mPlaying = false;
 		enabled = false;
-		UITweener previous = current;
-		current = this;
-		try { EventDelegate.Execute(onFinished); }
-		finally { current = previous; }
+		EventDelegate.Execute(onFinished);
 	}
 }
 
