@@ -234,7 +234,6 @@ namespace Example
 			Tween<TweenPosition>(worn.mainObject, On(worn, "StopTween_GroupReloading"));
 			worn.reloadingObject = Obj("List", worn.mainObject);
 			List(worn.reloadingObject, ScrollViewType.model, WornItem(), null);
-			worn.reloadingObject.AddComponent<UIPanel>();
 			worn.takeoffObject = Obj("Takeoff", worn.mainObject, false);
 			worn.takeoffObject.AddComponent<UISprite>();
 			Tween<TweenHeight>(worn.takeoffObject, null);
@@ -274,8 +273,13 @@ namespace Example
 			Button(markup.mainObject, "Back", On(markup, "OnClick_BackButton"));
 			Button(markup.mainObject, "Apply", On(markup, "OnClick_ApplyButton"));
 
-			// The main camera: the make-up zoom and the avatar's camera moves.
-			Tween<TweenTransform>(camera, On(ui, "StopTween_CameraZoom"));
+			// The main camera: the make-up zoom, from where it stands to close in front of the face,
+			// and the avatar's camera moves.
+			TweenTransform zoom = Tween<TweenTransform>(camera, On(ui, "StopTween_CameraZoom"));
+			zoom.from = Obj("CameraFar", null).transform;
+			zoom.from.position = camera.transform.position;
+			zoom.to = Obj("CameraNear", null).transform;
+			zoom.to.position = new Vector3(0, 0.1f, -0.05f);
 			rz.tweenCamera = Tween<TweenPosition>(camera, On(rz, "StopTween_CameraZoom"));
 			rz.avatarObject = avatar;
 
@@ -304,6 +308,8 @@ namespace Example
 				fc.samplePointInfo[i].pointName = facePoints[i];
 				fc.samplePointInfo[i].defaultPosition = model[i];
 				fc.samplePointInfo[i].defaultOffset = new Vector3((model[i].x - 100) / 1000f, (125 - model[i].y) / 1000f, 0.08f);
+				// The photo's y runs down and the scene's up.
+				fc.samplePointInfo[i].stepOffset = new Vector2(0.001f, -0.001f);
 				markupBones.Add(Bone(body, "Bip/Head/Face/P" + i, ModifyMethod.position, fc.samplePointInfo[i].defaultOffset, Vector3.zero));
 			}
 			fc.sampleNoseTip = model[43];
@@ -321,7 +327,7 @@ namespace Example
 			parts.Add(Part(partsObject, "leg_3", ControlType.bone, page1, ac, 70, 100, "cm",
 				Bone(body, "Bip/Pelvis/LegL", ModifyMethod.scale, one, new Vector3(0, 0, 0.1f)),
 				Bone(body, "Bip/Pelvis/LegR", ModifyMethod.scale, one, new Vector3(0, 0, 0.1f))));
-			parts.Add(Part(partsObject, "chest", ControlType.bone, page1, ac, 0, 8, "Cup",
+			parts.Add(Part(partsObject, "chest", ControlType.bone, page1, ac, 0, 6, "Cup",
 				Bone(body, "Bip/Spine/Chest/BreastL", ModifyMethod.scale, one, new Vector3(0.2f, 0.2f, 0.2f)),
 				Bone(body, "Bip/Spine/Chest/BreastR", ModifyMethod.scale, one, new Vector3(0.2f, 0.2f, 0.2f))));
 			parts[3].defualtSliderValue = 0.25f;

@@ -39,6 +39,8 @@ public class BackgroundGroupManager : MonoBehaviour
 		// in place of a download.
 		if (assetAddr == string.Empty)
 		{
+			foreach(ObjectValue m in backgroundObject.GetComponentsInChildren<ObjectValue>())
+				GameObject.Destroy(m.gameObject);
 			GameObject obj = Instantiate(defaultBackground) as GameObject;
 			obj.transform.parent = backgroundObject.transform;
 			obj.transform.rotation = backgroundObject.transform.rotation;

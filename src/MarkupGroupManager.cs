@@ -75,7 +75,7 @@ public class MarkupGroupManager : MonoBehaviour
 	//处理点击保存按钮后回来的数据
 	public void ResponseFaceInfo(string facepath, string eyebrowpath, string eyepath, string json) 
 	{
-		// Textures made from the user's photo lie in persistentDataPath; an empty path keeps the built-in one.
+		// Textures made from the user's photo lie in persistentDataPath; an empty path keeps the one in use.
 		if (facepath != string.Empty) currentFaceTexture = "file://" + Application.persistentDataPath + "/" + facepath;
 		if (eyebrowpath != string.Empty) currentMeimaoTexture = "file://" + Application.persistentDataPath + "/" + eyebrowpath;
 		if (eyepath != string.Empty) currentEyeTexture = "file://" + Application.persistentDataPath + "/" + eyepath;

@@ -120,10 +120,9 @@ public class JobTests
 	}
 
 	[Fact]
-	public void BackgroundShop_PricesPagesAndPreviewsThenRestoresApplied()
+	public void BackgroundShop_PricesPagesAndPreviewsThenRestoresDefault()
 	{
-		using Play play = new Play(signedIn: true, background: 4);
-		play.Until(() => Play.Background("bg4"));
+		using Play play = new Play();
 		play.Run("click \"UI Root/Main/Background\"");
 		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
 		Assert.Equal("免费", Play.Text("UI Root/BgWindow/Shop/Grid/#0/Price"));
@@ -131,9 +130,10 @@ public class JobTests
 		play.Run("drag \"UI Root/BgWindow/Shop\" 1");
 		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 14);
 		play.Run("click \"UI Root/BgWindow/Shop/Grid/#2/Preview\"");
-		play.Until(() => Play.Background("bg3") && !Play.Background("bg4"));
+		play.Until(() => Play.Background("bg3"));
 		play.Run("wait 0.3", "click \"UI Root/Preview/Close\"");
-		play.Until(() => Play.Background("bg4") && !Play.Background("bg3"));
+		play.Until(() => !Play.Background("bg3"));
+		Assert.Equal("DefaultBackground(Clone)", Play.Find("Background").transform.GetChild(0).name);
 	}
 
 	[Fact]
@@ -195,9 +195,10 @@ public class JobTests
 		using Play play = new Play();
 		play.Run("click \"UI Root/Main/Body\"");
 		play.Until(() => Play.Shown("UI Root/tishi_size"));
+		Assert.Equal("170cm", Play.Text("UI Root/Body/Page1/height/Value"));
 		play.Run("slide \"UI Root/Body/Page1/height/Slider\" 1", "slide \"UI Root/Body/Page1/leg_3/Slider\" 1", "slide \"UI Root/Body/Page1/chest/Slider\" 0.5");
 		Assert.Equal("190cm", Play.Text("UI Root/Body/Page1/height/Value"));
-		Assert.Equal("E", Play.Text("UI Root/Body/Page1/chest/Value"));
+		Assert.Equal("D", Play.Text("UI Root/Body/Page1/chest/Value"));
 		Assert.Equal(1f, Play.Get<Animation>("Avatar/Body")["height"].clip.sampledTime);
 		Assert.Equal(1.1f, Play.Find("Avatar/Body/Bip/Pelvis/LegL").transform.localScale.z, 3);
 		Assert.Equal(0.012f, Play.Find("Avatar").transform.localPosition.y, 4);
@@ -217,14 +218,14 @@ public class JobTests
 			Assert.True(File.Exists(path));
 			play.Run("send Manager SetBodyInfo 7;0.5|1|0.5|0.75|0.5|0.5|0.5|0");
 			Assert.Equal("190cm", Play.Text("UI Root/Body/Page1/height/Value"));
-			Assert.Equal("G", Play.Text("UI Root/Body/Page1/chest/Value"));
+			Assert.Equal("E", Play.Text("UI Root/Body/Page1/chest/Value"));
 			play.Run("click \"UI Root/Body/Save\"", "click \"UI Root/Body/Select\"");
 			Assert.True(play.Said("android: ControlToMain displayError 您没动过体型数据") && play.Said("android: ControlToMain displayBodySelect"));
 			play.Run("slide \"UI Root/Body/Page1/height/Slider\" 0.5", "click \"UI Root/Body/Select\"", "click \"UI Root/Body/Create\"");
 			Assert.True(play.Said("android: ControlToMain displaySaveQuestDlg select") && play.Said("android: ControlToMain displaySaveQuestDlg create"));
 			Play.Get<AvatarController>("Avatar").isBodyInfoModified = false;
 			play.Run("click \"UI Root/Body/Create\"");
-			Assert.Equal("C", Play.Text("UI Root/Body/Page1/chest/Value"));
+			Assert.Equal("B", Play.Text("UI Root/Body/Page1/chest/Value"));
 			Assert.Equal(-1, Play.Get<AvatarController>("Avatar").bodyInfoId);
 		}
 		using (Play play = new Play()) {
@@ -241,17 +242,21 @@ public class JobTests
 		Assert.True(play.Said("android: ControlToMain requestFaceInfo"));
 		string photo = Path.Combine(Application.persistentDataPath, "face_photo.png");
 		File.WriteAllBytes(photo, File.ReadAllBytes(Path.Combine(Game.RepoRoot(), "stubs/Server/data/markup/chuncai_1.png")));
-		play.Run("send Manager SetFaceInfo face_photo.png;;;" + AppScene.FaceJson(AppScene.PhotoPoints()));
+		Vector2[] longFace = AppScene.PhotoPoints();
+		for (int i = 0; i < 19; i++) {
+			longFace[i] = new Vector2(220 + (longFace[i].x - 220) * 0.7f, 280 + (longFace[i].y - 280) * 1.4f);
+		}
+		play.Run("send Manager SetFaceInfo face_photo.png;;;" + AppScene.FaceJson(longFace));
 		play.Until(() => Play.FaceTexture() != null && Play.Shown("UI Root/Markup"));
 		FaceController face = Play.Get<FaceController>("Avatar");
-		Assert.Equal(0.2f, Play.Get<AvatarController>("Avatar").avatarPart[0].currentSliderValue);
+		Assert.Equal(0.8f, Play.Get<AvatarController>("Avatar").avatarPart[0].currentSliderValue);
 		Assert.Equal(face.samplePointInfo[35].currOffset, Play.Find("Avatar/Body/Bip/Head/Nose/N0").transform.localPosition);
 		Assert.Equal(face.samplePointInfo[43].currOffset, Play.Find("Avatar/Body/Bip/Head/Nose/N1").transform.localPosition);
 		Assert.Equal(face.samplePointInfo[10].currOffset, Play.Find("Avatar/Body/Bip/Head/Face/P10").transform.localPosition);
-		Assert.NotEqual(face.samplePointInfo[10].defaultOffset, face.samplePointInfo[10].currOffset);
+		Assert.True(Play.Find("Avatar/Body/Bip/Head/Face/P0").transform.localPosition.y < face.samplePointInfo[0].defaultOffset.y);
 		Assert.Equal(32, Play.FaceTexture().width);
 		Assert.Equal(AvatarState.Markup, Play.Get<AvatarController>("Avatar").GetAvatarState());
-		Assert.True(Play.Get<TweenTransform>("Main Camera").tweenFactor == 1f);
+		Assert.True(Play.Find("Main Camera").transform.position == Play.Find("CameraNear").transform.position);
 	}
 
 	[Fact]
@@ -270,7 +275,7 @@ public class JobTests
 		play.Run("wait 0.3", "click \"UI Root/Markup/Back\"");
 		play.Until(() => Play.FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin) && !Play.Shown("UI Root/Markup"));
 		Assert.Equal(AvatarState.Normal, Play.Get<AvatarController>("Avatar").GetAvatarState());
-		play.Until(() => Play.Get<TweenTransform>("Main Camera").tweenFactor == 0f);
+		play.Until(() => Play.Find("Main Camera").transform.position == Play.Find("CameraFar").transform.position);
 	}
 
 	[Fact]

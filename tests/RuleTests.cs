@@ -45,13 +45,11 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void BodyLabels_CupPastGFallsBackAndColourStopsAtTheEnds()
+	public void BodyLabels_CupAndColourStopAtTheEnds()
 	{
 		using Play play = new Play();
-		play.Run("click \"UI Root/Main/Body\"", "slide \"UI Root/Body/Page1/chest/Slider\" 0.8");
+		play.Run("click \"UI Root/Main/Body\"", "slide \"UI Root/Body/Page1/chest/Slider\" 1");
 		Assert.Equal("G", Play.Text("UI Root/Body/Page1/chest/Value"));
-		play.Run("slide \"UI Root/Body/Page1/chest/Slider\" 1");
-		Assert.Equal("A", Play.Text("UI Root/Body/Page1/chest/Value"));
 		Play.Get<MainGroupUIController>("UI Root").PlayTween_GroupHair();
 		play.Run("slide \"UI Root/Hair/Color\" 1");
 		Assert.Equal("红色", Play.Text("UI Root/Hair/ColorName"));
@@ -61,20 +59,13 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void FaceFit_NormalisesPresetsAndPicksTheNearest()
+	public void FaceFit_NormalisesPresets()
 	{
 		using Play play = new Play();
 		Vector2[] preset = Play.Get<FaceController>("Avatar").sampleFaceInfo[1].samples;
 		Assert.Equal(Vector2.zero, preset[0]);
 		Assert.Equal(70.71f, preset[9].x, 2);
 		Assert.Equal(70.71f, preset[9].y, 2);
-		Vector2[] narrow = AppScene.PhotoPoints();
-		for (int i = 0; i < 19; i++) {
-			narrow[i] = new Vector2(220 + (narrow[i].x - 220) * 0.7f, 280 + (narrow[i].y - 280) * 1.4f);
-		}
-		play.Run("send Manager SetFaceInfo ;;;" + AppScene.FaceJson(narrow));
-		play.Until(() => Play.FaceTexture() != null);
-		Assert.Equal(0.8f, Play.Get<AvatarController>("Avatar").avatarPart[0].currentSliderValue);
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
 // Stand-in for NGUI: UIProgressBar and its kinds UISlider and UIScrollBar: a value from 0 to 1
-// with onChange.
+// with onChange, run at its start and on each change.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,6 +20,9 @@ public class UIProgressBar : MonoBehaviour
 			ForceUpdate();
 		}
 	}
+
+	/// <summary>Runs onChange once, the first time its object is active, as NGUI does.</summary>
+	void Start() { ForceUpdate(); }
 
 	/// <summary>Sets the value and tells no one (the scroll view's update of its bar).</summary>
 	internal void SetValueSilently(float v) { mValue = Mathf.Clamp01(v); }

@@ -1,5 +1,6 @@
-// Stand-in for NGUI: UITweener and the tweens that the scripts use. Only the timing is kept: a play
-// moves tweenFactor towards 1 (forward) or 0 (reverse), then runs onFinished; nothing else moves.
+// Stand-in for NGUI: UITweener and the tweens that the scripts use. A play moves tweenFactor towards
+// 1 (forward) or 0 (reverse), then runs onFinished; of the tweens only TweenTransform moves its
+// object, the others keep the timing alone.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ public class UITweener : MonoBehaviour
 		if (duration > 0f)
 		{
 			mFactor += (mForward ? dt : -dt) / duration;
-			if (mForward ? mFactor < 1f : mFactor > 0f) return;
+			if (mForward ? mFactor < 1f : mFactor > 0f) { OnUpdate(mFactor); return; }
 		}
 		Finish();
 	}
@@ -50,8 +51,12 @@ public class UITweener : MonoBehaviour
 		mFactor = mForward ? 1f : 0f;
 		mPlaying = false;
 		enabled = false;
+		OnUpdate(mFactor);
 		EventDelegate.Execute(onFinished);
 	}
+
+	/// <summary>Sets the tweened values for the factor.</summary>
+	protected virtual void OnUpdate(float factor) { }
 }
 
 public class TweenPosition : UITweener { public Vector3 from, to; }
@@ -60,4 +65,15 @@ public class TweenHeight : UITweener { public int from = 100, to = 100; }
 
 public class TweenAlpha : UITweener { public float from = 1f, to = 1f; }
 
-public class TweenTransform : UITweener { public Transform from, to; }
+public class TweenTransform : UITweener
+{
+	public Transform from, to;
+
+	/// <summary>Places the object between from and to: position, rotation and scale.</summary>
+	protected override void OnUpdate(float factor)
+	{
+		transform.position = Vector3.Lerp(from.position, to.position, factor);
+		transform.rotation = Quaternion.Slerp(from.rotation, to.rotation, factor);
+		transform.localScale = Vector3.Lerp(from.localScale, to.localScale, factor);
+	}
+}

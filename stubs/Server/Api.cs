@@ -17,8 +17,6 @@ namespace Server
         private static readonly JsonSerializerOptions ReadOptions = new JsonSerializerOptions
         {
             IncludeFields = true,
-            ReadCommentHandling = JsonCommentHandling.Skip,
-            AllowTrailingCommas = true,
         };
         private static readonly JsonSerializerOptions WriteOptions = new JsonSerializerOptions
         {
@@ -180,8 +178,7 @@ namespace Server
         private static int ActiveId(User user) =>
             user.owned.Any(o => o.res_id == user.active_bg && Valid(o)) ? user.active_bg : 0;
 
-        private string Url(string path) =>
-            string.IsNullOrEmpty(path) || path.StartsWith("http") ? path ?? "" : host + path;
+        private string Url(string path) => host + path;
 
         private JsonObject GarmentJson(Garment g) => new JsonObject
         {

@@ -28,6 +28,22 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
+        /// <summary>The rotation a part t (0..1) of the shorter way from a to b.</summary>
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float cos = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+            if (cos < 0) { cos = -cos; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
+            float wa = 1 - t, wb = t;
+            if (cos < 0.9995f)
+            {
+                float angle = (float)Math.Acos(cos), sin = (float)Math.Sin(angle);
+                wa = (float)Math.Sin(wa * angle) / sin;
+                wb = (float)Math.Sin(t * angle) / sin;
+            }
+            return new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w);
+        }
+
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
