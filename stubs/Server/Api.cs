@@ -178,7 +178,7 @@ namespace Server
         private static int ActiveId(User user) =>
             user.owned.Any(o => o.res_id == user.active_bg && Valid(o)) ? user.active_bg : 0;
 
-        private string Url(string path) => host + path;
+        private string Url(string path) => string.IsNullOrEmpty(path) ? "" : host + path;
 
         private JsonObject GarmentJson(Garment g) => new JsonObject
         {
