@@ -521,9 +521,9 @@ public class AvatarController : MonoBehaviour {
 		for (int i = 0; i < avatarPart.Length; i++) {
 			if (avatarPart[i].contrlType == ControlType.color) {
 				Color colorInstance = Color.black;
-				// Blends between neighbouring colour stops only when there are more than two. With
+				// Blends between neighbouring colour stops only when there are two or more. With
 				// fewer, the colour stays black and the label is left unchanged.
-				if (avatarPart[i].colorValue.Length > 2)
+				if (avatarPart[i].colorValue.Length > 1)
 				{
 					// 根据bar 的颜色变化，计算不同颜色的值
 					float colorUnit = 1.0f / (avatarPart[i].colorValue.Length - 1);
@@ -545,13 +545,12 @@ public class AvatarController : MonoBehaviour {
 				
 				foreach (ObjectValue nv in newObjectValue) {
 					// The colour goes only to the first child tagged with type 19. Within it, only
-					// materials whose shader name contains "Transparent/Diffuse" after the first
-					// character are tinted.
+					// materials whose shader name contains "Transparent/Diffuse" are tinted.
 					if (nv.intValue == 19) {
 						SkinnedMeshRenderer instanceMeshRender = nv.gameObject.GetComponentInChildren<SkinnedMeshRenderer>();
 						if (instanceMeshRender) {
 							for (int j = 0; j < instanceMeshRender.materials.Length; j++) {
-								if (instanceMeshRender.materials[j].shader.name.IndexOf("Transparent/Diffuse") > 0) {
+								if (instanceMeshRender.materials[j].shader.name.IndexOf("Transparent/Diffuse") >= 0) {
 									instanceMeshRender.materials[j].color = colorInstance;
 								}
 							}
@@ -564,6 +563,7 @@ public class AvatarController : MonoBehaviour {
 	}
 	
 	IEnumerator LoadMainGameObject(string assetName, string path, int resType, bool cached) {
+		WWW bundle;
 		uiController.DisplayWaitingObject();
 		if (cached == true){
 			
@@ -575,6 +575,14 @@ public class AvatarController : MonoBehaviour {
 			bundle = new WWW(path);
 		}
 		yield return bundle;
+		
+		// A failed download wears nothing: what it replaced goes, and defaults fill the free slots.
+		if (bundle.error != null) {
+			DeleteModel();
+			DeleteModelByStructure(currentModel_Layer[resType]);
+			uiController.HideWaitingObject();
+			yield break;
+		}
 		
 		// The new object is parented before old garments are deleted. ObjectValue is tagged so
 		// that DeleteModel and the hair tint can find it later.

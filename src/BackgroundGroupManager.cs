@@ -68,6 +68,7 @@ public class BackgroundGroupManager : MonoBehaviour
 
 	private IEnumerator LoadBackgroundAsset(string assetName, string path, bool cached = true)
 	{
+		WWW bundle;
 		Debug.Log (path);
 		uiController.DisplayWaitingObject ();
 		if (cached)
@@ -83,7 +84,7 @@ public class BackgroundGroupManager : MonoBehaviour
 		
 		yield return bundle;
 
-		if (bundle.isDone)
+		if (bundle.isDone && bundle.error == null)
 		{
 			UnityEngine.GameObject model = (GameObject)UnityEngine.Object.Instantiate(bundle.assetBundle.mainAsset);
 			model.transform.parent = backgroundObject.transform;

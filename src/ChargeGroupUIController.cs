@@ -94,6 +94,7 @@ public class ChargeGroupUIController : MonoBehaviour {
             else if (nGroupCharge == TweenStateVal.TweeningToStart)
             {
                 nGroupCharge = TweenStateVal.Start;
+                mainObject.SetActive(false);
                 uiController.DisplayMainObjects(true);
             }
         }

@@ -218,7 +218,8 @@ public class FaceController : MonoBehaviour {
 	
 	/// <summary>
 	/// Sums the point-by-point distances for points 1 to 9 and returns the preset with the lowest
-	/// total. On a tie the earlier preset wins. It returns -1 when there are no presets.
+	/// total. On a tie the earlier preset wins. Presets with fewer than sampleCount points are
+	/// skipped. It returns -1 when there are no presets.
 	/// </summary>
 	private int getApproximatedSampleFace(Vector2[] realdata)
 	{
@@ -230,6 +231,8 @@ public class FaceController : MonoBehaviour {
 		
 		for (int i = 0; i < sampleFaceInfo.Length; i++)
 		{
+			if (sampleFaceInfo[i].samples.Length < sampleCount)
+				continue;
 			tempDis = 0;
 			for (int j = 1; j < sampleCount; j++)
 			{

@@ -379,6 +379,8 @@ public class InterfaceManager : MonoBehaviour {
 				this.ResponseAPI_ModelMission(www.text, interfaceName);
 				break;
 			}
+		} else if (showWaitingObj) {
+			uiController.HideWaitingObject();
 		}
 	}
     
@@ -402,8 +404,8 @@ public class InterfaceManager : MonoBehaviour {
 		System.TimeSpan toNow = new System.TimeSpan(lTime);
 		System.DateTime dtResult = dtStart.Add(toNow);
 
-		string shortTime = dtResult.ToShortDateString().ToString();
-		string longTime = dtResult.ToLongTimeString().ToString();
+		string shortTime = dtResult.ToString("d", System.Globalization.CultureInfo.InvariantCulture);
+		string longTime = dtResult.ToString("T", System.Globalization.CultureInfo.InvariantCulture);
         string[] shortTimes = shortTime.Split('/');
         string[] longTimes = longTime.Split(':');
 

@@ -391,7 +391,7 @@ public class MainGroupUIController : MonoBehaviour {
 	// - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - - 
 	public IEnumerator ScreenShot()
 	{
-		string theFileName = "Screenshot_" + DateTime.Now.ToString ("MM_dd_yyyy") + "_" + DateTime.Now.ToString ("hh_mm_ss") + ".png";
+		string theFileName = "Screenshot_" + DateTime.Now.ToString ("MM_dd_yyyy") + "_" + DateTime.Now.ToString ("HH_mm_ss") + ".png";
 		string filepath = Application.persistentDataPath + "/" + theFileName;
 
 		Application.CaptureScreenshot(theFileName);

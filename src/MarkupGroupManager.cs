@@ -35,6 +35,7 @@ public class MarkupGroupManager : MonoBehaviour
 	private InterfaceManager interfaceManager;
 	private int requestResCount;
 	private int recivedResCount;
+	private int markupRound;
 	
 	private string defaultFaceTexture = string.Empty;
 	private string defaultMeimaoTexture = string.Empty;
@@ -130,9 +131,11 @@ public class MarkupGroupManager : MonoBehaviour
 		string workaddr = "http://" + interfaceManager.webIP + "/data/markup/";
 		string markupitem = string.Empty;
 
-		// The counter is reset on every call. Requests still in flight from an earlier call also
-		// add to recivedResCount, so they can set off the composite early.
+		// The counters are reset on every call, which starts a new round. Requests still in flight
+		// from an earlier round are dropped when they finish, so they cannot set off the composite.
 		requestResCount = 0;
+		recivedResCount = 0;
+		markupRound ++;
 		
 		int[] markups = { 
 			MARKUP_FENDI, MARKUP_CHUNCAI, MARKUP_SAIHONG, MARKUP_MEIMAO, MARKUP_YANXIAN, 
@@ -163,6 +166,7 @@ public class MarkupGroupManager : MonoBehaviour
 					break;
 				
 				default:
+					Destroy(markupInfo[index].texture);
 					markupInfo[index].texture = null;
 					break;
 				}
@@ -182,21 +186,25 @@ public class MarkupGroupManager : MonoBehaviour
 			uiController.DisplayWaitingObject();
 		}
 		
+		int round = markupRound;
 		WWW www = new WWW(imageAddr);
 		yield return www;
+		if( round != markupRound ) {
+			yield break;
+		}
 				
 		// A failed load keeps the old texture for that layer but is still counted, so one failed
 		// request cannot stall the composite.
 		if( www.isDone ) {
 			if( www.error == null ) {
+				Destroy(markupInfo[catindex].texture);
 				markupInfo[catindex].texture = www.texture;
 			}
 			
 			recivedResCount ++;
 		}
 		
-		// The counters reset only after the composite has been started. Any response that arrives
-		// later is counted toward the next round.
+		// The counters reset only after the composite has been started.
 		if( recivedResCount >= requestResCount ) {
 			StartCoroutine(processMarkup());			
 			recivedResCount = 0;
@@ -252,6 +260,7 @@ public class MarkupGroupManager : MonoBehaviour
 			//瞳孔的原图一定要写没有颜色的图片
 		  
 			//合成后的Mark设置
+			Destroy(mainTexture);
 			mainTexture = new Texture2D(facewidth, faceheight);
 			mainTexture.name = this.name;
 			mainTexture.SetPixels32(pixels);			
@@ -264,6 +273,10 @@ public class MarkupGroupManager : MonoBehaviour
 					// The new texture goes on every material whose name contains this substring.
 					// If none match, nothing changes.
 					if( render.materials[i].name.IndexOf("mod_face_c5") >= 0 ) {
+						// The composite it replaces is freed; the scene's own texture stays.
+						if( render.materials[i].mainTexture != null && render.materials[i].mainTexture.name == this.name ) {
+							Destroy(render.materials[i].mainTexture);
+						}
 					   	 	render.materials[i].mainTexture = mainTexture;
 					}
 				}
@@ -341,6 +354,7 @@ public class MarkupGroupManager : MonoBehaviour
 			processSubMarkup(MARKUP_MEITONG, ref pixels, facewidth, faceheight);
 			
 			//合成后的Mark设置
+			Destroy(mainTexture);
 			mainTexture = new Texture2D(facewidth, faceheight);
 			mainTexture.name = this.name;
 			mainTexture.SetPixels32(pixels);			
@@ -351,6 +365,10 @@ public class MarkupGroupManager : MonoBehaviour
 			if( render ) {
 				for( int i = 0; i < render.materials.Length; i ++ ) {
 					if( render.materials[i].name.IndexOf("mod_eye_c_4") >= 0 ) {
+						// The composite it replaces is freed; the scene's own texture stays.
+						if( render.materials[i].mainTexture != null && render.materials[i].mainTexture.name == this.name ) {
+							Destroy(render.materials[i].mainTexture);
+						}
 					   	 	render.materials[i].mainTexture = mainTexture;
 					}
 				}

@@ -60,16 +60,24 @@ public class JobTests
 	[Fact]
 	public void TryOn_ReplacesClashingAndDefaultsThenTakesOff()
 	{
-		using Play play = new Play(signedIn: true);
-		OpenCategory(play, "shangyi", 10);
-		play.Run("click \"" + Clothes + "/#0\"");
-		play.Until(() => Play.Worn("top01") && !Play.Worn("default_shangyi"));
-		Assert.True(Play.Get<Animation>("Avatar/Body").IsPlaying("take"));
-		Assert.Equal(1, Play.Find("Avatar").GetComponentsInChildren<ObjectValue>().First(v => v.stringValue == "top01").intValue);
-		play.Until(() => PlayerPrefs.GetInt("1001_mission_5") == 1);
-		play.Run("click \"" + Clothes + "/#0\"");
-		play.Until(() => !Play.Worn("top01") && Play.Worn("default_shangyi"));
-		Assert.Empty(Play.Get<ModelManager>("Manager/Worn").dataList);
+		using (Play play = new Play(signedIn: true)) {
+			OpenCategory(play, "shangyi", 10);
+			play.Run("click \"" + Clothes + "/#0\"");
+			play.Until(() => Play.Worn("top01") && !Play.Worn("default_shangyi"));
+			Assert.True(Play.Get<Animation>("Avatar/Body").IsPlaying("take"));
+			Assert.Equal(1, Play.Find("Avatar").GetComponentsInChildren<ObjectValue>().First(v => v.stringValue == "top01").intValue);
+			play.Until(() => PlayerPrefs.GetInt("1001_mission_5") == 1);
+			play.Run("click \"" + Clothes + "/#0\"");
+			play.Until(() => !Play.Worn("top01") && Play.Worn("default_shangyi"));
+			Assert.Empty(Play.Get<ModelManager>("Manager/Worn").dataList);
+		}
+		using (Play play = new Play(missing: "bundle/top01.assetbundle")) {
+			OpenCategory(play, "shangyi", 10);
+			play.Run("click \"" + Clothes + "/#0\"");
+			play.Until(() => !Play.Shown("UI Root/Waiting"));
+			Assert.Empty(Play.Get<ModelManager>("Manager/Worn").dataList);
+			Assert.Single(Play.Find("Avatar").GetComponentsInChildren<ObjectValue>(), v => v.stringValue == "default_shangyi");
+		}
 	}
 
 	[Fact]
@@ -122,18 +130,26 @@ public class JobTests
 	[Fact]
 	public void BackgroundShop_PricesPagesAndPreviewsThenRestoresDefault()
 	{
-		using Play play = new Play();
-		play.Run("click \"UI Root/Main/Background\"");
-		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
-		Assert.Equal("免费", Play.Text("UI Root/BgWindow/Shop/Grid/#0/Price"));
-		Assert.Equal("200金币", Play.Text("UI Root/BgWindow/Shop/Grid/#2/Price"));
-		play.Run("drag \"UI Root/BgWindow/Shop\" 1");
-		play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 14);
-		play.Run("click \"UI Root/BgWindow/Shop/Grid/#2/Preview\"");
-		play.Until(() => Play.Background("bg3"));
-		play.Run("wait 0.3", "click \"UI Root/Preview/Close\"");
-		play.Until(() => !Play.Background("bg3"));
-		Assert.Equal("DefaultBackground(Clone)", Play.Find("Background").transform.GetChild(0).name);
+		using (Play play = new Play()) {
+			play.Run("click \"UI Root/Main/Background\"");
+			play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
+			Assert.Equal("免费", Play.Text("UI Root/BgWindow/Shop/Grid/#0/Price"));
+			Assert.Equal("200金币", Play.Text("UI Root/BgWindow/Shop/Grid/#2/Price"));
+			play.Run("drag \"UI Root/BgWindow/Shop\" 1");
+			play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 14);
+			play.Run("click \"UI Root/BgWindow/Shop/Grid/#2/Preview\"");
+			play.Until(() => Play.Background("bg3"));
+			play.Run("wait 0.3", "click \"UI Root/Preview/Close\"");
+			play.Until(() => !Play.Background("bg3"));
+			Assert.Equal("DefaultBackground(Clone)", Play.Find("Background").transform.GetChild(0).name);
+		}
+		using (Play play = new Play(missing: "bg/bg3.assetbundle")) {
+			play.Run("click \"UI Root/Main/Background\"");
+			play.Until(() => Play.Items("UI Root/BgWindow/Shop/Grid").Length == 10);
+			play.Run("click \"UI Root/BgWindow/Shop/Grid/#2/Preview\"");
+			play.Until(() => !Play.Shown("UI Root/Waiting"));
+			Assert.Equal(1, Play.Find("Background").transform.childCount);
+		}
 	}
 
 	[Fact]
@@ -246,6 +262,7 @@ public class JobTests
 		for (int i = 0; i < 19; i++) {
 			longFace[i] = new Vector2(220 + (longFace[i].x - 220) * 0.7f, 280 + (longFace[i].y - 280) * 1.4f);
 		}
+		Play.Get<FaceController>("Avatar").sampleFaceInfo[0].samples = new Vector2[9];
 		play.Run("send Manager SetFaceInfo face_photo.png;;;" + AppScene.FaceJson(longFace));
 		play.Until(() => Play.FaceTexture() != null && Play.Shown("UI Root/Markup"));
 		FaceController face = Play.Get<FaceController>("Avatar");
@@ -272,8 +289,14 @@ public class JobTests
 		play.Until(() => !Play.FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin));
 		play.Run("click \"UI Root/Markup/Categories/meitong\"", "click \"UI Root/Markup/Panels/meitong/Item1\"");
 		play.Until(() => Game.Mean(EyeTexture()).r < 250);
-		play.Run("wait 0.3", "click \"UI Root/Markup/Back\"");
+		Texture2D eye = EyeTexture();
+		play.Run("wait 0.3", "click \"UI Root/Markup/Categories/chuncai\"");
+		play.game.Run("click \"UI Root/Markup/Panels/chuncai/Item1\"");
+		play.Run("click \"UI Root/Markup/Back\"");
 		play.Until(() => Play.FaceTexture().GetPixels32()[20 * 128 + 60].Equals(skin) && !Play.Shown("UI Root/Markup"));
+		play.Run("wait 0.3");
+		Assert.Equal(skin, Play.FaceTexture().GetPixels32()[20 * 128 + 60]);
+		Assert.True(eye == null);
 		Assert.Equal(AvatarState.Normal, Play.Get<AvatarController>("Avatar").GetAvatarState());
 		play.Until(() => Play.Find("Main Camera").transform.position == Play.Find("CameraFar").transform.position);
 	}
@@ -343,6 +366,9 @@ public class JobTests
 		var names = new System.Collections.Generic.HashSet<string>();
 		play.Until(() => names.Add(Play.Get<UISprite>("UI Root/Waiting/Spinner").spriteName) && names.IsSupersetOf(
 			Enumerable.Range(0, 7).Select(i => "netload_" + i)));
+		Play.Get<InterfaceManager>("Manager").apiIP = "127.0.0.1:1";
+		play.Run("send Manager RequestModelInfo 101");
+		play.Until(() => !Play.Shown("UI Root/Waiting"));
 	}
 
 	[Fact]

@@ -14,12 +14,12 @@ public sealed class Play : IDisposable
 	public readonly Game game;
 	public readonly List<string> lines = new List<string>();
 
-	/// <summary>The player on the sample data, or on a copy whose user has the points and applied background given.</summary>
-	public Play(int points = 0, bool signedIn = false, int background = 0)
+	/// <summary>The player on the sample data, or on a copy whose user has the points and applied background given, or that lacks the file missing.</summary>
+	public Play(int points = 0, bool signedIn = false, int background = 0, string missing = null)
 	{
 		PlayerLoop.output = line => { lock (lines) lines.Add(line); };
 		string data = null;
-		if (points > 0 || background > 0) {
+		if (points > 0 || background > 0 || missing != null) {
 			data = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N"));
 			string sample = Path.Combine(Game.RepoRoot(), "stubs", "Server", "data");
 			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories)) {
@@ -30,6 +30,9 @@ public sealed class Play : IDisposable
 			string users = Path.Combine(data, "users.json");
 			File.WriteAllText(users, File.ReadAllText(users).Replace("\"points\": 0", "\"points\": " + points)
 				.Replace("\"active_bg\": 0", "\"active_bg\": " + background));
+			if (missing != null) {
+				File.Delete(Path.Combine(data, missing));
+			}
 		}
 		game = new Game(data);
 		Until(() => Text("UI Root/Charge/Pack1/Points") != string.Empty);
