@@ -46,7 +46,6 @@ public class AvatarController : MonoBehaviour {
 	private UIController uiController;
 	private FaceController faceController;
 	
-	private WWW bundle = null;
 
 	void Awake() {
 		// Get Manager

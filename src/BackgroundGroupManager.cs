@@ -13,7 +13,6 @@ public class BackgroundGroupManager : MonoBehaviour
 
 	private UIController uiController;
 
-	private WWW bundle;
 	private string currBackgroundAsset = string.Empty;
 	private string currBackgroundAssetName = string.Empty;
 	
