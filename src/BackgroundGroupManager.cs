@@ -154,10 +154,10 @@ public class BackgroundGroupManager : MonoBehaviour
 				backgroundData.dataList.Add(detailStruct);
 			}
 			// A "more" value of 0 marks the final page and stops any further appends.
-			backgroundData.SetLoadState(more == 0 ? true : false);
+			backgroundData.SetLoadState(more == 0);
 			backgroundData.SetLoadedPageNum(backgroundData.GetLoadedPageNum()+1);
 			
-			(backgroundGroupUIController as BackgroundGroupUIController).LoadNextPage_BackgoundList();
+			backgroundGroupUIController.LoadNextPage_BackgoundList();
 		}
 	}
 
@@ -186,14 +186,14 @@ public class BackgroundGroupManager : MonoBehaviour
 				detailStruct.Price3 = jsonData["res_price3"].AsInt;
 				detailStruct.Price4 = jsonData["res_price4"].AsInt;
 				detailStruct.ExpireTime = jsonData["expiretime"].AsInt;
-				detailStruct.IsActive = (jsonData["is_active"].AsInt == 1) ? true : false;
+				detailStruct.IsActive = jsonData["is_active"].AsInt == 1;
 				
 				backgroundData.dataList.Add(detailStruct);
 			}
-			backgroundData.SetLoadState(more == 0 ? true : false);
+			backgroundData.SetLoadState(more == 0);
 			backgroundData.SetLoadedPageNum(backgroundData.GetLoadedPageNum()+1);
 			
-			(backgroundGroupUIController as BackgroundGroupUIController).LoadNextPage_MyBackgoundList();
+			backgroundGroupUIController.LoadNextPage_MyBackgoundList();
 		}
 	}
 

@@ -45,7 +45,7 @@ public class MarkupGroupUIController : MonoBehaviour
 		for( int i = 0; i < markupPannels.Length; i ++ ) {
 			if( markupPannels[i] != null ) {
 				// Only the first panel is left showing.
-				markupPannels[i].SetActive(i == 0 ? true : false);
+				markupPannels[i].SetActive(i == 0);
 			}
 		}
 		

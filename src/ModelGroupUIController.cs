@@ -93,17 +93,17 @@ public class ModelGroupUIController : MonoBehaviour
 			// scrolled to the end, above 0.99.
 			if( gridObject.GetChildList().Count > 6 ) {
 				if( cateScrollBar != null && cateScrollBar.value > 0.99 ) {
-					((UIButton)categoryNextBtn.GetComponent<UIButton>()).enabled = false;
-					((UISprite)categoryNextBtn.GetComponent<UISprite>()).alpha = 0.0f;				
+					categoryNextBtn.GetComponent<UIButton>().enabled = false;
+					categoryNextBtn.GetComponent<UISprite>().alpha = 0.0f;				
 				}
 				else {
-					((UIButton)categoryNextBtn.GetComponent<UIButton>()).enabled = true;
-					((UISprite)categoryNextBtn.GetComponent<UISprite>()).alpha = 1.0f;
+					categoryNextBtn.GetComponent<UIButton>().enabled = true;
+					categoryNextBtn.GetComponent<UISprite>().alpha = 1.0f;
 				}
 			}
 			else {
-				((UIButton)categoryNextBtn.GetComponent<UIButton>()).enabled = false;
-				((UISprite)categoryNextBtn.GetComponent<UISprite>()).alpha = 0.0f;				
+				categoryNextBtn.GetComponent<UIButton>().enabled = false;
+				categoryNextBtn.GetComponent<UISprite>().alpha = 0.0f;				
 			}
 		}
 	}
@@ -128,17 +128,17 @@ public class ModelGroupUIController : MonoBehaviour
 		if( gridObject != null ) {
 			if( gridObject.GetChildList().Count > 6 ) {
 				if( clothScrollBar.value > 0.99 ) {
-					((UIButton)clothNextBtn.GetComponent<UIButton>()).enabled = false;
-					((UISprite)clothNextBtn.GetComponent<UISprite>()).alpha = 0.0f;				
+					clothNextBtn.GetComponent<UIButton>().enabled = false;
+					clothNextBtn.GetComponent<UISprite>().alpha = 0.0f;				
 				}
 				else {
-					((UIButton)clothNextBtn.GetComponent<UIButton>()).enabled = true;
-					((UISprite)clothNextBtn.GetComponent<UISprite>()).alpha = 1.0f;
+					clothNextBtn.GetComponent<UIButton>().enabled = true;
+					clothNextBtn.GetComponent<UISprite>().alpha = 1.0f;
 				}
 			}
 			else {
-				((UIButton)clothNextBtn.GetComponent<UIButton>()).enabled = false;
-				((UISprite)clothNextBtn.GetComponent<UISprite>()).alpha = 0.0f;				
+				clothNextBtn.GetComponent<UIButton>().enabled = false;
+				clothNextBtn.GetComponent<UISprite>().alpha = 0.0f;				
 			}
 		}
 	}

@@ -139,7 +139,7 @@ public class ReloadingGroupUIController : MonoBehaviour {
 		reloadingControl.transform.localPosition = new Vector3(move.x, move.y+100, move.z);
 		Debug.LogWarning("upPanel");
 
-		PanelScript = ((UIScrollViewControl)reloadingControl).transform.GetComponent<UIPanel>();
+		PanelScript = reloadingControl.transform.GetComponent<UIPanel>();
 		PanelScript.topAnchor.absolute = PanelScript.topAnchor.absolute+100;
 
 		SpriteScript = takeoffObject.transform.GetComponent<UISprite>();
@@ -160,7 +160,7 @@ public class ReloadingGroupUIController : MonoBehaviour {
 		reloadingControl.transform.localPosition = new Vector3(move.x, move.y-100, move.z);
 		Debug.LogWarning("downPanel");
 
-		PanelScript = ((UIScrollViewControl)reloadingControl).transform.GetComponent<UIPanel>();
+		PanelScript = reloadingControl.transform.GetComponent<UIPanel>();
 		PanelScript.topAnchor.absolute = PanelScript.topAnchor.absolute-100;
 
 		SpriteScript = takeoffObject.transform.GetComponent<UISprite>();

@@ -255,7 +255,7 @@ public class UIBgConfirm : MonoBehaviour {
 		priceLabel.text = priceItemLabel.text;
 		
 		// The dropdown marker is shown only when there is more than one tier to choose from.
-		popupMark.SetActive(priceCount > 1 ? true : false);
+		popupMark.SetActive(priceCount > 1);
 		
 		StartCoroutine(downloadImage(backgroundInfo.ResImage));
 	}
@@ -266,7 +266,7 @@ public class UIBgConfirm : MonoBehaviour {
 		yield return www;
 		
 		Texture2D texture2D = www.texture;
-		textureObject.mainTexture = (Texture)texture2D;
+		textureObject.mainTexture = texture2D;
 	}
 
 	public void SetResultState(int price, int buytype, string errMsg)

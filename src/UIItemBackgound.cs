@@ -68,7 +68,7 @@ public class UIItemBackgound : MonoBehaviour
 	public void OnClick_BuyButton()
 	{
 		if (resAssetName != string.Empty) {
-			bool isForever = (detailInfo.ExpireTime == -1) ? true : false;
+			bool isForever = detailInfo.ExpireTime == -1;
 			uiController.backgroundGroupUIController.Display_GroupBackgroundConfirm (isForever);
 			
 			UIBgConfirm uiBgConfirm = uiController.backgroundGroupUIController.confirmContentGroup.GetComponent<UIBgConfirm>();
@@ -168,7 +168,7 @@ public class UIItemBackgound : MonoBehaviour
 		yield return www;
 		
 		Texture2D texture2D = www.texture;
-		textureObject.mainTexture = texture2D as Texture;	
+		textureObject.mainTexture = texture2D;	
 		sprite.enabled = true;
 		neededDownImg = false;
 	}
