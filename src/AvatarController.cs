@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-#pragma warning disable 219
-
 /// <summary>
 /// Dresses the avatar. It tracks one garment per resource type, swaps in default garments for empty
 /// slots, and drives the body sliders, the idle and touch animations, and the hair colour.
@@ -329,8 +327,6 @@ public class AvatarController : MonoBehaviour {
 		string bodyInfoStr = string.Empty;
 		for (int i = 0; i < avatarPart.Length; ++ i)
 		{
-			string partInfo = avatarPart[i].part;
-			float val = avatarPart[i].currentSliderValue;
 			if (bodyInfoStr.Length == 0)
 			{
 				bodyInfoStr = avatarPart[i].currentSliderValue.ToString();

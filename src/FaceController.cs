@@ -1,8 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
 
-#pragma warning disable 219
-
 /// <summary>
 /// Fits the face to landmark JSON by moving the sample points. It also picks the nearest preset
 /// face shape and sends it to the "face" slider.
@@ -185,7 +183,7 @@ public class FaceController : MonoBehaviour {
 		samples[0] = Vector2.zero;
 		
 		float xTemp, yTemp, rTemp, aTemp, newATemp, newRTemp;
-		float lineATemp, lineRTemp, newLineATemp, newLineRTemp;
+		float lineATemp, newLineATemp, newLineRTemp;
 		
 		xTemp = samples[sampleCount-1].x;
 		yTemp = samples[sampleCount-1].y;
@@ -226,7 +224,7 @@ public class FaceController : MonoBehaviour {
 		int currentFace = -1;
 		float distanceFace = 0;
 		
-		float xTemp, yTemp, rTemp;
+		float xTemp, yTemp;
 		float tempDis;
 		
 		for (int i = 0; i < sampleFaceInfo.Length; i++)
