@@ -279,9 +279,9 @@ public class AvatarController : MonoBehaviour {
 		// Picks the touch clip from the millisecond clock, not a random generator. The int cast
 		// wraps after about 24 days of uptime and can then go negative, which makes the index
 		// negative.
-		int m_morethanint = (int)(Time.realtimeSinceStartup * 1000);
-		int rand = m_morethanint % touchAction.Length;
-		string defAnim = touchAction[rand];
+		int elapsedMs = (int)(Time.realtimeSinceStartup * 1000);
+		int actionIndex = elapsedMs % touchAction.Length;
+		string defAnim = touchAction[actionIndex];
 		
 		Animation[] anims = gameObject.GetComponentsInChildren<Animation>();
 		foreach (Animation _anim in anims)

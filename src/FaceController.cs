@@ -119,10 +119,10 @@ public class FaceController : MonoBehaviour {
 			// Scales image distances to model units using nose width. For example, a model width
 			// of 34 against an image width of 20 gives 1.7, which is also the maximum. Equal nose
 			// x values divide by zero.
-			float scaleRadio = (samplePointInfo[ 41 ].defaultPosition.x - samplePointInfo[ 37 ].defaultPosition.x) / (realFaceInfo.nose_right.x - realFaceInfo.nose_left.x);
+			float scaleRatio = (samplePointInfo[ 41 ].defaultPosition.x - samplePointInfo[ 37 ].defaultPosition.x) / (realFaceInfo.nose_right.x - realFaceInfo.nose_left.x);
 			
-			if (scaleRadio > 1.7f) {
-				scaleRadio = 1.7f;
+			if (scaleRatio > 1.7f) {
+				scaleRatio = 1.7f;
 			}
 			
 			for (int i = 0; i < samplePointInfo.Length; i++)
@@ -136,16 +136,16 @@ public class FaceController : MonoBehaviour {
 				float stepOffsetXVal = samplePointInfo[i].stepOffset.x != 0 ? samplePointInfo[i].stepOffset.x : stepAlpha;
 				float stepOffsetYVal = samplePointInfo[i].stepOffset.y != 0 ? samplePointInfo[i].stepOffset.y : stepAlpha;
 				samplePointInfo[i].currOffset.x = samplePointInfo[i].defaultOffset.x + 
-												(sampleNoseTip.x - samplePointInfo[i].defaultPosition.x - (realFaceInfo.nose_tip.x - ptInfo.x) * scaleRadio) * 
+												(sampleNoseTip.x - samplePointInfo[i].defaultPosition.x - (realFaceInfo.nose_tip.x - ptInfo.x) * scaleRatio) * 
 												stepOffsetXVal;
 				samplePointInfo[i].currOffset.y = samplePointInfo[i].defaultOffset.y + 
-												(sampleNoseTip.y - samplePointInfo[i].defaultPosition.y - (realFaceInfo.nose_tip.y - ptInfo.y) * scaleRadio) * 
+												(sampleNoseTip.y - samplePointInfo[i].defaultPosition.y - (realFaceInfo.nose_tip.y - ptInfo.y) * scaleRatio) * 
 												stepOffsetYVal;
 			}
 		}
 		
 		// The contour runs from the chin up the right side, matching the preset point order.
-		faceInfo = new Vector2[10];
+		faceInfo = new Vector2[sampleCount];
 		faceInfo[0] = realFaceInfo.contour_chin;
 		faceInfo[1] = realFaceInfo.contour_right9;
 		faceInfo[2] = realFaceInfo.contour_right8;

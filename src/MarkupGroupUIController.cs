@@ -23,9 +23,9 @@ public class MarkupGroupUIController : MonoBehaviour
 			interfaceManager = managerObject.GetComponent<InterfaceManager>();
 		}
 		
-		GameObject uithreeObject = GameObject.FindWithTag(Tags.tagUIRoot); 
-		if( uithreeObject ) {
-			uiController = uithreeObject.GetComponent<UIController>();
+		GameObject uiRootObject = GameObject.FindWithTag(Tags.tagUIRoot); 
+		if( uiRootObject ) {
+			uiController = uiRootObject.GetComponent<UIController>();
 		}
 		
 		GameObject avatarObject = GameObject.FindWithTag(Tags.tagAvatar); 

@@ -19,14 +19,14 @@ public class RotateZoomAvatar : MonoBehaviour {
 	private System.DateTime t1;
 	private System.DateTime t2;
 	private bool isDoubleClick = false;
-	private AvatarController avatarObj;
+	private AvatarController avatarController;
 	
 	private Touch oldTouch1;  //上次触摸点1(手指1)
 	private Touch oldTouch2;  //上次触摸点2(手指2)
 
 	// Use this for initialization
 	void Start () {
-		avatarObj = avatarObject.GetComponent<AvatarController> ();
+		avatarController = avatarObject.GetComponent<AvatarController> ();
 	}
 	
 	// Update is called once per frame
@@ -42,7 +42,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 			return;
 		}
 		
-		if ( avatarObj.GetAvatarState() == AvatarState.Markup ) 
+		if ( avatarController.GetAvatarState() == AvatarState.Markup ) 
 			return;
 
 		//单点触摸， 水平上下为旋转模型
@@ -64,7 +64,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 				// camera 0.05 on Y, inverted below.
 				float offsetY = deltaPos.y / 2000;
 				if (offsetY != 0) {	
-					calculator(-offsetY, 0);
+					moveCamera(-offsetY, 0);
 				}
 			}
 		}
@@ -98,7 +98,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 			// spread on a 1920-pixel screen moves the camera 0.1 forward.
 			float offsetZ = offset / (Screen.height);
 			
-			calculator (0, offsetZ);
+			moveCamera (0, offsetZ);
 			
 			//每一次改变了量之后，充值上一次的触摸点
 			oldTouch1 = touch1;
@@ -106,7 +106,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 		}
 	}
 
-	void calculator(float offsetY, float offsetZ) 
+	void moveCamera(float offsetY, float offsetZ) 
 	{
 		Vector3 oldPos = tweenCamera.transform.position;
 		Vector3 pos2 = new Vector3 (oldPos.x, oldPos.y + offsetY, oldPos.z + offsetZ);
@@ -141,7 +141,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 			return;
 		}
 
-		if ( avatarObj.GetAvatarState() == AvatarState.Markup ) 
+		if ( avatarController.GetAvatarState() == AvatarState.Markup ) 
 			return;
 
 		t2 = System.DateTime.Now;
@@ -156,7 +156,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 			return;
 		}
 
-		if ( avatarObj.GetAvatarState() == AvatarState.Markup ) 
+		if ( avatarController.GetAvatarState() == AvatarState.Markup ) 
 			return;
 
 		t2 = System.DateTime.Now;
@@ -164,7 +164,7 @@ public class RotateZoomAvatar : MonoBehaviour {
 		// A press shorter than 200 ms counts as a tap and plays the avatar animation; longer
 		// presses are treated as drags.
 		if ((t2 - t1) < new System.TimeSpan(0, 0, 0, 0, 200)) {
-			avatarObj.PlayAnimation();
+			avatarController.PlayAnimation();
 			return;
 		}
 	}
