@@ -43,7 +43,6 @@ public class AvatarController : MonoBehaviour {
 	private InterfaceManager interfaceManager;
 	private UIController uiController;
 	private FaceController faceController;
-	
 
 	void Awake() {
 		// Get Manager
